@@ -1,0 +1,49 @@
+using BarcodeScanner.Mobile;
+using ObdeTra.Lib;
+
+namespace ObdeTra;
+
+public partial class AccessPassScanner : ContentPage
+{
+    private ObdeTra.Lib.NorvaTiaApiClient apiclient;
+
+    public AccessPassScanner()
+	{
+        bootCamera();
+        apiclient = new Lib.NorvaTiaApiClient();
+        InitializeComponent();
+    }
+
+    private async void bootCamera()
+    {
+        BarcodeScanner.Mobile.Methods.AskForRequiredPermission();
+        BarcodeScanner.Mobile.Methods.SetSupportBarcodeFormat(BarcodeScanner.Mobile.BarcodeFormats.QRCode);
+    }
+
+    /// <summary>
+    /// Every barcode found in one detection is joined into a single string with no separator, and
+    /// that string is used as the pass value.
+    /// </summary>
+    private async void CameraView_OnDetected(object sender, OnDetectedEventArg e)
+    {
+        var data = e.BarcodeResults;
+
+        string result = string.Empty;
+
+        for (var i = 0; i < data.Count; i++)
+        {
+            result += data[i].DisplayValue;
+        }
+        // Runs on the UI thread, because the camera view and navigation must be changed from
+        // there.
+        Dispatcher.Dispatch(async () =>
+        {
+            // Stop scanning first, so that later detections do not open more punch cards.
+            Camera.IsScanning = false;
+            // Closes this scanner modal, so the punch card opens in its place.
+            Shell.Current.Navigation.PopModalAsync();
+            var modal = new NavigationPage(new StrippenkaartPage(result.ToString()));
+            await Shell.Current.Navigation.PushModalAsync(modal);
+        });
+    }
+}
