@@ -59,8 +59,7 @@ public partial class ApplicationsPerEventPage : ContentPage
     {
         Button button = (Button)sender;
         GamenightApplication gamenightApplication = (GamenightApplication)button.BindingContext;
-        // Not awaited, so the following reload can run before the rejection completes.
-        gamenightApplication.Reject();
+        await gamenightApplication.Reject();
         RefreshButton_Clicked(sender, e);
     }
 }

@@ -12,10 +12,11 @@ namespace ObdeTra
         protected async override void OnAppearing()
         {
             base.OnAppearing();
-            // When login fails the page still goes on to call updateProfile below.
+            // When login fails the login page opens and the profile is not loaded.
             if (!await apiclient.validateLoginStatus())
             {
                 Microsoft.Maui.Controls.Application.Current.MainPage = new LoginPage();
+                return;
             }
 
             // also auto refresh profile while we're active

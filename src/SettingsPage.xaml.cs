@@ -22,11 +22,11 @@ public partial class SettingsPage : ContentPage
         base.OnAppearing();
         //Check Login
         var validLogin = await apiclient.validateLoginStatus();
-        // The replacement page is set but the method keeps running, so the format and settings
-        // calls below still go out.
+        // When login fails the login page opens and the settings are not loaded.
         if (!validLogin) 
         { 
             Application.Current.MainPage = new LoginPage();
+            return;
         }
         formats = await apiclient.getFormats();
         parseNotificationSettings();

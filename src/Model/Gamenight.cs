@@ -38,7 +38,7 @@ namespace ObdeTra.Model
         public Color FontColor => applicationStatus == "pending" ? Colors.Black : Colors.White;
 
         /// <summary>The count of pending sign-ups, after getApplications.</summary>
-        public string NewApplicationAmountText => $"{Applications.Count(application => application.status == "pending")} nieuwe aanmeldingen";
+        public string NewApplicationAmountText => $"Nieuwe aanmeldingen: {Applications.Count(application => application.status == "pending")}";
 
         public async Task getApplications() => Applications = await new NorvaTiaApiClient().getApplications(id);
 

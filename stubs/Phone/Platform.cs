@@ -40,10 +40,11 @@ sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
 
     /// <summary>
     /// Runs the action on this thread, then all it leads to, until nothing is queued and no async void work
-    /// is running, or the bound passes. onIdle is asked each time the queue runs dry; it says whether it
-    /// gave the app more to do. An exception that the app leaves unhandled comes out of here.
+    /// is running, or the bound passes. settle is called after each piece of work, as the platform would
+    /// follow the app's changes at once; it says whether it gave the app more to do. An exception that the
+    /// app leaves unhandled comes out of here.
     /// </summary>
-    public void Run(Action action, Func<bool> onIdle, TimeSpan bound)
+    public void Run(Action action, Func<bool> settle, TimeSpan bound)
     {
         var previous = Current;
         SetSynchronizationContext(this);
@@ -57,8 +58,9 @@ sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
                 if (queue.TryTake(out var work, 50))
                 {
                     work();
+                    settle();
                 }
-                else if (!onIdle() && operations == 0 && queue.Count == 0)
+                else if (!settle() && operations == 0 && queue.Count == 0)
                 {
                     return;
                 }
