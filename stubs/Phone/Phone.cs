@@ -49,6 +49,7 @@ public sealed class Phone
     /// <summary>Carries out one command and answers with what it said and the screen.</summary>
     public string Do(string command)
     {
+        Look();
         var words = command.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
         var rest = words.Length > 1 ? words[1] : "";
         string? said = words.FirstOrDefault() switch
@@ -69,8 +70,15 @@ public sealed class Phone
     /// <summary>The alerts shown since the last look, then the top modal page or the window's page.</summary>
     public string Screen()
     {
-        var output = new StringBuilder().Append(alerts);
+        var screen = alerts + Look();
         alerts.Clear();
+        return screen;
+    }
+
+    /// <summary>What the page shows now; what can be tapped, typed in or checked is noted.</summary>
+    string Look()
+    {
+        var output = new StringBuilder();
         visible.Clear();
         if (Window.Navigation.ModalStack.Count == 0 && Window.Page is Shell shell)
         {
