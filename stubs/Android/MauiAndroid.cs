@@ -1,6 +1,5 @@
 // Stand-in for MAUI's Android layer (MauiApplication, MauiAppCompatActivity), which the workload brings
-// and plain net10.0 lacks. The host (stubs/Phone) calls OnCreate, PerformCreate and PerformNewIntent where
-// Android would.
+// and plain net10.0 lacks. The host (stubs/Phone) calls OnCreate and PerformCreate where Android would.
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
@@ -37,9 +36,6 @@ namespace Microsoft.Maui
 
         /// <summary>Android starts the activity with its launch intent.</summary>
         public void PerformCreate(Bundle? savedInstanceState) => OnCreate(savedInstanceState);
-
-        /// <summary>Android hands a running activity its later intents.</summary>
-        public void PerformNewIntent(Intent intent) => OnNewIntent(intent);
 
         /// <summary>Creates the app's window, as MAUI's Android layer does.</summary>
         protected virtual void OnCreate(Bundle? savedInstanceState)

@@ -93,7 +93,7 @@ public sealed class Phone
 
     string? Tap(string words)
     {
-        var row = words.Split(' ') is [.., var last] && int.TryParse(last, out var number) ? number : 0;
+        var row = words.Split(' ') is [_, .., var last] && int.TryParse(last, out var number) ? number : 0;
         var name = row > 0 ? words[..words.LastIndexOf(' ')] : words;
         var button = visible.FirstOrDefault(shown => shown.Element is Button { IsEnabled: true } button
             && (button.StyleId == name || Show(button.Text) == name) && (row == 0 || shown.Row == row)).Element as Button;
@@ -115,9 +115,8 @@ public sealed class Phone
 
     /// <summary>A shown element by name (or help text), or the first of its kind when name is null.</summary>
     T? Find<T>(string? name) where T : Element =>
-        Descendants(ShownPage()).OfType<T>().FirstOrDefault(element => name == null || element.StyleId == name
-            || (element is BindableObject bindable && AutomationProperties.GetHelpText(bindable) == name)
-            && visible.Any(shown => shown.Element == element));
+        Descendants(ShownPage()).OfType<T>().FirstOrDefault(element => visible.Any(shown => shown.Element == element)
+            && (name == null || element.StyleId == name || AutomationProperties.GetHelpText(element) == name));
 
     static IEnumerable<Element> Descendants(Element element) =>
         ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().SelectMany(Descendants).Prepend(element);
@@ -200,6 +199,7 @@ public sealed class Phone
             Button button => $"[{Show(button.Text)}]" + (button.IsEnabled ? "" : " (disabled)"),
             Entry entry => $"{entry.StyleId}: " + (string.IsNullOrEmpty(entry.Text) ? $"({entry.Placeholder})" : entry.IsPassword ? new string('*', entry.Text.Length) : entry.Text),
             CheckBox box => $"[{(box.IsChecked ? "x" : " ")}] {AutomationProperties.GetHelpText(box)}",
+            CameraView camera => camera.IsScanning ? "camera: scanning" : "camera",
             Image image => "image: " + image.Source switch { FileImageSource file => file.File, UriImageSource uri => uri.Uri.ToString(), null => "none", _ => "picture" },
             _ => null,
         };
