@@ -1,6 +1,7 @@
 // Stand-in for the phone the app runs on, a plain stand-in for the device and its renderer. It does the
 // host's part: starts the app as Android does, gives the window and each shown page a handler, sends
 // Appearing, shows alerts, prints the screen, and takes the user's commands.
+using System.Reflection;
 using System.Text;
 using Android.Runtime;
 using BarcodeScanner.Mobile;
@@ -32,7 +33,9 @@ public sealed class Phone
         phone.connectivity.NetworkAccess = online ? NetworkAccess.Internet : NetworkAccess.None;
         DispatcherProvider.SetCurrent(ui);
         DependencyService.Register<IFontNamedSizeService, FontNamedSizes>();
-        PhoneConnectivity.Install(new FilePreferences(preferencesPath), phone.connectivity);
+        // Installed as the platform layer does: these setters are internal.
+        typeof(Preferences).GetMethod("SetDefault", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, [new FilePreferences(preferencesPath)]);
+        typeof(Connectivity).GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, [phone.connectivity]);
         phone.Run(() =>
         {
             var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
@@ -94,10 +97,7 @@ public sealed class Phone
     string? Tap(string words)
     {
         var row = words.Split(' ') is [_, .., var last] && int.TryParse(last, out var number) ? number : 0;
-        var name = row > 0 ? words[..words.LastIndexOf(' ')] : words;
-        var button = visible.FirstOrDefault(shown => shown.Element is Button { IsEnabled: true } button
-            && (button.StyleId == name || Show(button.Text) == name) && (row == 0 || shown.Row == row)).Element as Button;
-        return button == null ? NotFound(words) : Run(button.SendClicked);
+        return Find<Button>(row > 0 ? words[..words.LastIndexOf(' ')] : words, row) is { } button ? Run(button.SendClicked) : NotFound(words);
     }
 
     string? Tab(string title)
@@ -109,17 +109,19 @@ public sealed class Phone
 
     string? Network(string state)
     {
-        connectivity.NetworkAccess = state == "off" ? NetworkAccess.None : NetworkAccess.Internet;
-        return $"Network {(state == "off" ? "off" : "on")}.";
+        var on = state != "off";
+        connectivity.NetworkAccess = on ? NetworkAccess.Internet : NetworkAccess.None;
+        return $"Network {(on ? "on" : "off")}.";
     }
 
-    /// <summary>A shown element by name (or help text), or the first of its kind when name is null.</summary>
-    T? Find<T>(string? name) where T : Element =>
-        Descendants(ShownPage()).OfType<T>().FirstOrDefault(element => visible.Any(shown => shown.Element == element)
-            && (name == null || element.StyleId == name || AutomationProperties.GetHelpText(element) == name));
-
-    static IEnumerable<Element> Descendants(Element element) =>
-        ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().SelectMany(Descendants).Prepend(element);
+    /// <summary>
+    /// A shown element, in ROW when given, by name, help text or (a button) text, or the first of its kind
+    /// when name is null; a disabled button can't be had.
+    /// </summary>
+    T? Find<T>(string? name, int row = 0) where T : Element =>
+        visible.Where(shown => row == 0 || shown.Row == row).Select(shown => shown.Element).OfType<T>().FirstOrDefault(element =>
+            element is not Button { IsEnabled: false }
+            && (name == null || element.StyleId == name || AutomationProperties.GetHelpText(element) == name || element is Button button && Show(button.Text) == name));
 
     static string NotFound(string name) => $"Nothing called \"{name}\" is on the screen.";
 
@@ -198,7 +200,7 @@ public sealed class Phone
             Label label => string.IsNullOrEmpty(label.Text) ? null : Show(label.Text),
             Button button => $"[{Show(button.Text)}]" + (button.IsEnabled ? "" : " (disabled)"),
             Entry entry => $"{entry.StyleId}: " + (string.IsNullOrEmpty(entry.Text) ? $"({entry.Placeholder})" : entry.IsPassword ? new string('*', entry.Text.Length) : entry.Text),
-            CheckBox box => $"[{(box.IsChecked ? "x" : " ")}] {AutomationProperties.GetHelpText(box)}",
+            CheckBox box => $"[{(box.IsChecked ? "x" : " ")}] {AutomationProperties.GetHelpText(box)}".TrimEnd(),
             CameraView camera => camera.IsScanning ? "camera: scanning" : "camera",
             Image image => "image: " + image.Source switch { FileImageSource file => file.File, UriImageSource uri => uri.Uri.ToString(), null => "none", _ => "picture" },
             _ => null,

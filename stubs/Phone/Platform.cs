@@ -1,7 +1,6 @@
 // Stand-in for what the Android build gives MAUI and plain net10.0 lacks: the UI thread and its
 // dispatcher, Preferences kept in a file, Connectivity, and handlers with nothing to draw.
 using System.Collections.Concurrent;
-using System.Reflection;
 using System.Text.Json;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Dispatching;
@@ -150,12 +149,6 @@ sealed class PhoneConnectivity : IConnectivity
     }
     public event EventHandler<ConnectivityChangedEventArgs>? ConnectivityChanged;
 
-    /// <summary>Installs these as the platform layer would: their setters are internal.</summary>
-    public static void Install(IPreferences preferences, IConnectivity connectivity)
-    {
-        typeof(Preferences).GetMethod("SetDefault", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, [preferences]);
-        typeof(Connectivity).GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, [connectivity]);
-    }
 }
 
 /// <summary>The window's handler: there is no platform window to draw.</summary>

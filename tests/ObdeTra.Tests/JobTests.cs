@@ -163,7 +163,7 @@ public sealed class JobTests : IDisposable
     public void Rooster_shows_each_night_with_its_judges()
     {
         var rooster = LogIn(Admin).Do("tab Rooster");
-        Assert.Contains("1.\n   Rooster voor\n   image: draft.png\n   Draft avond, vrijdag 18 december\n   1.\n      [x] \n      Anna de Vries\n   2.\n      [ ] \n      Femke de Boer", rooster);
+        Assert.Contains("1.\n   Rooster voor\n   image: draft.png\n   Draft avond, vrijdag 18 december\n   1.\n      [x]\n      Anna de Vries\n   2.\n      [ ]\n      Femke de Boer", rooster);
         Assert.Contains("3.\n   Rooster voor", rooster);
     }
 
