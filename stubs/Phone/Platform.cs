@@ -148,7 +148,6 @@ sealed class PhoneConnectivity : IConnectivity
         }
     }
     public event EventHandler<ConnectivityChangedEventArgs>? ConnectivityChanged;
-
 }
 
 /// <summary>The window's handler: there is no platform window to draw.</summary>
