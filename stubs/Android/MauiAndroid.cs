@@ -32,7 +32,7 @@ namespace Microsoft.Maui
 
     public class MauiAppCompatActivity : Context
     {
-        public Intent Intent { get; set; } = new(Intent.ActionMain);
+        public Intent Intent { get; } = new(Intent.ActionMain);
 
         /// <summary>Android starts the activity with its launch intent.</summary>
         public void PerformCreate(Bundle? savedInstanceState) => OnCreate(savedInstanceState);

@@ -14,10 +14,10 @@ namespace BarcodeScanner.Mobile
 
         public event EventHandler<OnDetectedEventArg>? OnDetected;
 
-        /// <summary>The camera sees these codes.</summary>
+        /// <summary>The camera sees these QR codes; it reads them when that format is asked for.</summary>
         public void Detect(params string[] codes)
         {
-            if (IsScanning)
+            if (IsScanning && Methods.SupportedFormats.HasFlag(BarcodeFormats.QRCode))
             {
                 OnDetected?.Invoke(this, new OnDetectedEventArg(codes.Select(code => new BarcodeResult(code)).ToList()));
             }
@@ -45,7 +45,7 @@ namespace BarcodeScanner.Mobile
         /// <summary>The stand-in camera needs no permission.</summary>
         public static Task<bool> AskForRequiredPermission() => Task.FromResult(true);
 
-        public static BarcodeFormats SupportedFormats { get; private set; } = BarcodeFormats.QRCode;
+        internal static BarcodeFormats SupportedFormats = BarcodeFormats.QRCode;
 
         public static void SetSupportBarcodeFormat(BarcodeFormats formats) => SupportedFormats = formats;
     }
