@@ -38,10 +38,15 @@ public partial class AccessPassScanner : ContentPage
         // there.
         Dispatcher.Dispatch(async () =>
         {
-            // Stop scanning first, so that later detections do not open more punch cards.
+            // Only the first queued detection goes on; it stops scanning, so later ones do not open
+            // more punch cards.
+            if (!Camera.IsScanning)
+            {
+                return;
+            }
             Camera.IsScanning = false;
             // Closes this scanner modal, so the punch card opens in its place.
-            Shell.Current.Navigation.PopModalAsync();
+            await Shell.Current.Navigation.PopModalAsync();
             var modal = new NavigationPage(new StrippenkaartPage(result.ToString()));
             await Shell.Current.Navigation.PushModalAsync(modal);
         });

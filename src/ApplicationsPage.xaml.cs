@@ -10,11 +10,10 @@ public partial class ApplicationsPage : ContentPage
 	{
         this.BindingContext = this;
 		InitializeComponent();
-        // The load is not awaited and finishes after the constructor returns. Line 133 ends the
+        // The load is not awaited and finishes after the constructor returns; getGamenights ends the
         // refresh once the data arrives.
         GameNightList.BeginRefresh();
         getGamenights();
-        GameNightList.EndRefresh();
     }
 
     /// <summary>

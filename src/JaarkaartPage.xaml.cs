@@ -31,8 +31,15 @@ namespace ObdeTra
 
         public async void updateProfile()
         {
-            // get user data
-            userProfile = await getUserData();
+            // get user data; when that fails the page keeps what it shows
+            try
+            {
+                userProfile = await getUserData();
+            }
+            catch (Exception e)
+            {
+                return;
+            }
 
             // show scanner tools
             if (userProfile.isAdmin)

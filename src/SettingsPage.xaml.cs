@@ -11,6 +11,7 @@ public partial class SettingsPage : ContentPage
     NorvaTiaApiClient apiclient;
     UserProfile userProfile;
     Dictionary<string, bool> notificationSettings;
+    bool loading;
 
     Dictionary<string, string> formats;
 
@@ -36,8 +37,9 @@ public partial class SettingsPage : ContentPage
     private async void parseNotificationSettings()
     {
         notificationSettings = await apiclient.getNotificationSettings();
-        // Setting IsChecked here raises CheckedChanged, so loading the page also saves the
-        // settings back to the server through SettingsItem_NotificationCheckedChanged.
+        // Setting IsChecked here raises CheckedChanged; loading keeps the handler from saving the
+        // boxes back to the server before they are all loaded.
+        loading = true;
         SettingsNotification.IsChecked = notificationSettings["enabled"];
         ShowFormatSettings = SettingsNotification.IsChecked;
 
@@ -55,6 +57,7 @@ public partial class SettingsPage : ContentPage
             SettingsNotificationModern.IsChecked = notificationSettings["subscribed_for_MODERN"];
             SettingsNotificationArchenemy.IsChecked = notificationSettings["subscribed_for_ARCHENEMY"];
         }
+        loading = false;
         FormatSettingsHolder.IsVisible = ShowFormatSettings;
     }
 
@@ -69,6 +72,10 @@ public partial class SettingsPage : ContentPage
 
     private async void SettingsItem_NotificationCheckedChanged(object sender, CheckedChangedEventArgs e)
     {
+        if (loading)
+        {
+            return;
+        }
         Dictionary<string, object> settings = new Dictionary<string, object>
         {
             {"subscribed_for_FREEPLAY", SettingsNotificationFreeplay.IsChecked },

@@ -71,9 +71,16 @@ public partial class StrippenkaartPage : ContentPage
     /// </summary>
     private async void refreshAccessPass()
     {
-        UserProfile loggedInuser = await apiclient.getLoggedinUser();
-        // A failure from getLoggedinUser is not caught here, so the stamp list is never loaded.
-        StampButton.IsVisible = loggedInuser.isAdmin && showStampButton;
+        try
+        {
+            UserProfile loggedInuser = await apiclient.getLoggedinUser();
+            StampButton.IsVisible = loggedInuser.isAdmin && showStampButton;
+        }
+        catch (Exception e)
+        {
+            // Without the logged-in user the stamp button is hidden; the stamps still load.
+            StampButton.IsVisible = false;
+        }
         await refreshStamps();
 
     }

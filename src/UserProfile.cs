@@ -72,9 +72,8 @@ namespace ObdeTra
 		}
 
 		public Boolean isValid() {
-            DateTime now = DateTime.Now;
-			// valid_till holds UTC time, but it is compared with local Now, so the boundary moves
-			// by the device's UTC offset.
+            DateTime now = DateTime.UtcNow;
+			// valid_till holds UTC time, so it is compared with UtcNow.
 			return this.valid_till >= now;
 		}
 

@@ -19,6 +19,7 @@ public sealed class JobTests : IDisposable
     readonly string preferences = Path.Combine(Path.GetTempPath(), $"obdetra-{Guid.NewGuid():N}.json");
     WebApplication server;
     string url = "http://127.0.0.1:0";
+    int notificationSaves;
 
     public JobTests() => server = StartServer();
 
@@ -32,6 +33,14 @@ public sealed class JobTests : IDisposable
     WebApplication StartServer()
     {
         var started = NorvaTiaServer.Server.Create(["--urls", url]);
+        started.Use((context, next) =>
+        {
+            if (context.Request.Method == "POST" && context.Request.Path == "/api/notifications")
+            {
+                Interlocked.Increment(ref notificationSaves);
+            }
+            return next(context);
+        });
         started.StartAsync().GetAwaiter().GetResult();
         url = started.Urls.Single();
         Environment.SetEnvironmentVariable("NORVATIA_API_URL", url + "/");
@@ -95,8 +104,11 @@ public sealed class JobTests : IDisposable
         Assert.Contains("Bram Jansen\nU+E911\nIzzet\n[Strippenkaart]\n[Herlaad]", member);
         Assert.DoesNotContain("[Strippenkaart scanner]", member);
         File.Delete(preferences);
-        var admin = LogIn(Admin).Do("tap Herlaad");
-        Assert.Contains("Anna de Vries\nU+E623\nPlaneswalker\n[Strippenkaart scanner]\n[Herlaad]", admin);
+        var phone = LogIn(Admin);
+        Assert.Contains("Anna de Vries\nU+E623\nPlaneswalker\n[Strippenkaart scanner]\n[Herlaad]", phone.Do("tap Herlaad"));
+        // When the user can't be fetched, the page keeps what it shows.
+        RestartServer();
+        Assert.Contains("Anna de Vries", phone.Do("tap Herlaad"));
     }
 
     [Fact]
@@ -108,6 +120,9 @@ public sealed class JobTests : IDisposable
         Assert.Contains("2.\n   U+E601\n   Afgestempeld op 17-10-2026 door Anna de Vries\n3.\n   U+E602\n4.", card);
         Assert.DoesNotContain("[Afstempelen]", card);
         Assert.Contains("== JaarkaartPage", phone.Do("tap Terug"));
+        // When the user can't be fetched, the card says so instead of crashing.
+        RestartServer();
+        Assert.Contains("alert: Oeps: Strippenkaart kon niet worden opgehaald.", phone.Do("tap Strippenkaart"));
     }
 
     [Fact]
@@ -188,6 +203,8 @@ public sealed class JobTests : IDisposable
         var settings = phone.Do("tab Instellingen");
         Assert.Contains("[x] Ontvang notificaties\nOntvang notificaties\nOntvang notificaties voor de volgende formats\n[ ] Freeplay", settings);
         Assert.Contains("[x] Draft", settings);
+        // Loading the switches saves nothing back.
+        Assert.Equal(0, notificationSaves);
         phone.Do("check Modern");
         phone = Start();
         Assert.Contains("[x] Modern", phone.Do("tab Instellingen"));
