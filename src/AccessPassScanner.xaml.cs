@@ -47,7 +47,7 @@ public partial class AccessPassScanner : ContentPage
             Camera.IsScanning = false;
             // Closes this scanner modal, so the punch card opens in its place.
             await Shell.Current.Navigation.PopModalAsync();
-            var modal = new NavigationPage(new StrippenkaartPage(result.ToString()));
+            var modal = new NavigationPage(new StrippenkaartPage(result));
             await Shell.Current.Navigation.PushModalAsync(modal);
         });
     }

@@ -42,7 +42,7 @@ public partial class ApplicationsPage : ContentPage
     private async void OpenEventButton_Clicked(object sender, EventArgs e)
     {
         // Each row's button inherits that row's Gamenight as its binding context.
-        var gamenight = ((Gamenight)((Button)sender).BindingContext);
+        var gamenight = (Gamenight)((Button)sender).BindingContext;
         var modal = new NavigationPage(new ApplicationsPerEventPage(gamenight));
         await Shell.Current.Navigation.PushModalAsync(modal);
     }

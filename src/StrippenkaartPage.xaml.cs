@@ -91,9 +91,8 @@ public partial class StrippenkaartPage : ContentPage
         StampList.IsVisible = false;
         try
         {
-            MultipleAccessPass tempMultipleAccessPass = (await api.getMultipleAccessPass(code));
-            multipleAccessPass = tempMultipleAccessPass;
-            this.stamps = tempMultipleAccessPass.stamps;
+            multipleAccessPass = await api.getMultipleAccessPass(code);
+            this.stamps = multipleAccessPass.stamps;
             StampList.IsVisible = true;
             StampList.ItemsSource = this.stamps;
 
@@ -133,7 +132,7 @@ public partial class StrippenkaartPage : ContentPage
     private async void StampButton_Clicked(object sender, EventArgs e)
     {
         // code is the value passed to the constructor, not the code returned with the loaded pass.
-        if ((await apiclient.postAddStamp(code)))
+        if (await apiclient.postAddStamp(code))
         {
             await DisplayAlert("Mooi zo!", "Afstempelen gelukt!", "OK");
 

@@ -66,9 +66,7 @@ namespace ObdeTra
 		{
 			// The timestamp is in Unix seconds, with 0 meaning the epoch. DateTime drops the
 			// offset and its Kind is Unspecified.
-			var dateTime = DateTimeOffset.FromUnixTimeSeconds(valid_till_timestamp);
-			DateTime value = dateTime.DateTime;
-			this.valid_till = value;
+			this.valid_till = DateTimeOffset.FromUnixTimeSeconds(valid_till_timestamp).DateTime;
 		}
 
 		public Boolean isValid() {
