@@ -5,19 +5,19 @@ namespace ObdeTra;
 
 public partial class AccessPassScanner : ContentPage
 {
-    private ObdeTra.Lib.NorvaTiaApiClient apiclient;
+    private NorvaTiaApiClient apiclient;
 
     public AccessPassScanner()
 	{
         bootCamera();
-        apiclient = new Lib.NorvaTiaApiClient();
+        apiclient = new NorvaTiaApiClient();
         InitializeComponent();
     }
 
     private async void bootCamera()
     {
-        BarcodeScanner.Mobile.Methods.AskForRequiredPermission();
-        BarcodeScanner.Mobile.Methods.SetSupportBarcodeFormat(BarcodeScanner.Mobile.BarcodeFormats.QRCode);
+        Methods.AskForRequiredPermission();
+        Methods.SetSupportBarcodeFormat(BarcodeFormats.QRCode);
     }
 
     /// <summary>

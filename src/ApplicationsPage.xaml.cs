@@ -22,7 +22,7 @@ public partial class ApplicationsPage : ContentPage
     /// </summary>
     public async void getGamenights()
     {
-        ObdeTra.Lib.NorvaTiaApiClient client = new ObdeTra.Lib.NorvaTiaApiClient();
+        NorvaTiaApiClient client = new NorvaTiaApiClient();
         List<Gamenight> gamenights = await client.getGameNights();
         foreach (var gamenight in gamenights)
         {

@@ -15,7 +15,7 @@ namespace ObdeTra
             // When login fails the login page opens and the profile is not loaded.
             if (!await apiclient.validateLoginStatus())
             {
-                Microsoft.Maui.Controls.Application.Current.MainPage = new LoginPage();
+                Application.Current.MainPage = new LoginPage();
                 return;
             }
 
@@ -52,7 +52,7 @@ namespace ObdeTra
             ProfileNameHolder.Text = userProfile.name;
 
             // update mana icons
-            string formattedGuildName = System.Char.ToUpper(userProfile.guild[0]) + userProfile.guild.Substring(1);
+            string formattedGuildName = char.ToUpper(userProfile.guild[0]) + userProfile.guild.Substring(1);
             // Capitalize first char only; an empty guild string would throw here. "none" from the
             // server becomes "None" and is shown as Planeswalker, so this compare must follow the
             // capitalizing.
@@ -79,13 +79,13 @@ namespace ObdeTra
         {
             // Needs a loaded profile with a numeric id; tapping before updateProfile finishes, or
             // a non-numeric id, throws.
-            var ModalPage = new Microsoft.Maui.Controls.NavigationPage(new StrippenkaartPage(Int32.Parse(userProfile.id), true));
+            var ModalPage = new NavigationPage(new StrippenkaartPage(Int32.Parse(userProfile.id), true));
             await Shell.Current.Navigation.PushModalAsync(ModalPage, true);
         }
 
         private async void ShowScannerButton_Clicked(object sender, EventArgs e)
         {
-            var ModalPage = new Microsoft.Maui.Controls.NavigationPage(new AccessPassScanner());
+            var ModalPage = new NavigationPage(new AccessPassScanner());
             await Shell.Current.Navigation.PushModalAsync(ModalPage, true);
         }
     }
