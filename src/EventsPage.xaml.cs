@@ -51,8 +51,8 @@ public partial class EventsPage : ContentPage
     {
         Gamenight gameNight = (Gamenight)((Button)sender).BindingContext;
         Lib.NorvaTiaApiClient norvatiaClient = new Lib.NorvaTiaApiClient();
-        bool succes = await norvatiaClient.applyForGamenight(gameNight.id);
-        if (!succes)
+        bool success = await norvatiaClient.applyForGamenight(gameNight.id);
+        if (!success)
         {
             await DisplayAlert("Oeps!", "Er ging iets mis. Probeer het opnieuw. Als dit blijft voorkomen probeer het dan via de website.", "Ok");
         }

@@ -79,14 +79,14 @@ namespace ObdeTra
         {
             // Needs a loaded profile with a numeric id; tapping before updateProfile finishes, or
             // a non-numeric id, throws.
-            var ModalPage = new NavigationPage(new StrippenkaartPage(Int32.Parse(userProfile.id), true));
-            await Shell.Current.Navigation.PushModalAsync(ModalPage, true);
+            var modalPage = new NavigationPage(new StrippenkaartPage(Int32.Parse(userProfile.id), true));
+            await Shell.Current.Navigation.PushModalAsync(modalPage, true);
         }
 
         private async void ShowScannerButton_Clicked(object sender, EventArgs e)
         {
-            var ModalPage = new NavigationPage(new AccessPassScanner());
-            await Shell.Current.Navigation.PushModalAsync(ModalPage, true);
+            var modalPage = new NavigationPage(new AccessPassScanner());
+            await Shell.Current.Navigation.PushModalAsync(modalPage, true);
         }
     }
 }

@@ -73,8 +73,8 @@ public partial class StrippenkaartPage : ContentPage
     {
         try
         {
-            UserProfile loggedInuser = await apiclient.getLoggedinUser();
-            StampButton.IsVisible = loggedInuser.isAdmin && showStampButton;
+            UserProfile loggedInUser = await apiclient.getLoggedinUser();
+            StampButton.IsVisible = loggedInUser.isAdmin && showStampButton;
         }
         catch (Exception e)
         {
