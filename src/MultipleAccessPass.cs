@@ -1,4 +1,3 @@
-using QRCoder;
 using System;
 using System.Collections.Generic;
 
@@ -54,7 +53,6 @@ namespace ObdeTra
                 }
                 return status;
             }
-            private set{ }
                 
             }
         public Color Color
@@ -69,7 +67,6 @@ namespace ObdeTra
                 }
                 return Color.FromArgb(color);
             }
-            private set { }
         }
 
     }

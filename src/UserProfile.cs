@@ -3,9 +3,6 @@ using Microsoft.Maui.Storage;
 using System;
 using System.Collections.Generic;
 
-
-using static System.Net.Mime.MediaTypeNames;
-
 namespace ObdeTra
 {
     public class UserProfile
