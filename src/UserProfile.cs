@@ -63,7 +63,9 @@ namespace ObdeTra
 		{
 			// The timestamp is in Unix seconds, with 0 meaning the epoch. DateTime drops the
 			// offset and its Kind is Unspecified.
-			this.valid_till = DateTimeOffset.FromUnixTimeSeconds(valid_till_timestamp).DateTime;
+			var dateTime = DateTimeOffset.FromUnixTimeSeconds(valid_till_timestamp);
+			DateTime value = dateTime.DateTime;
+			this.valid_till = value;
 		}
 
 		public Boolean isValid() {
